@@ -17,10 +17,7 @@ namespace RateBL
             des.Mode = CipherMode.ECB;
 
             byte[] buff = Encoding.UTF8.GetBytes(source);
-            string encoded =
-                Convert.ToBase64String(des.CreateEncryptor().TransformFinalBlock(buff, 0, buff.Length));
-
-            return encoded;
+            return Convert.ToBase64String(des.CreateEncryptor().TransformFinalBlock(buff, 0, buff.Length));
         }
 
         public static string Decrypt(string encodedText, string key)
@@ -34,10 +31,7 @@ namespace RateBL
             des.Mode = CipherMode.ECB;
 
             byte[] buff = Convert.FromBase64String(encodedText);
-            string decoded =
-                Encoding.UTF8.GetString(des.CreateDecryptor().TransformFinalBlock(buff, 0, buff.Length));
-
-            return decoded;
+            return Encoding.UTF8.GetString(des.CreateDecryptor().TransformFinalBlock(buff, 0, buff.Length));
 
         }
     }
